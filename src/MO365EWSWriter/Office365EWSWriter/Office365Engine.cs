@@ -358,7 +358,7 @@ namespace Office365EWSWriter
                                     if (objContact != null)
                                     {
                                         f_itemInfo.Subject = objContactItem.Subject;
-                                        f_itemInfo.FolderPath = objContactItem.FoldePath;
+                                        f_itemInfo.FolderPath = objContactItem.FolderPath;
                                         f_itemInfo.ExportedEntryID = objContactItem.Contact_ID.m_objFolderID.m_strFolderID + "_" + objContactItem.Contact_ID.strContactID;
                                         objContact.Save(f_tempFolderID);
                                         isSuccess = true;
