@@ -445,7 +445,7 @@ namespace Office365EWSWriter
                                     f_itemInfo.Type = ItemType.DistList;
                                     if (objContactGroup != null)
                                     {
-                                        f_itemInfo.Subject = f_itemInfo + objContactGroup.DisplayName;
+                                        f_itemInfo.Subject = objContactGroup.DisplayName;
                                         f_itemInfo.FolderPath = objDistListItem.FolderPath;
                                         f_itemInfo.ExportedEntryID = objDistListItem.DistList_ID.m_objFolderID.m_strFolderID + "_" + objDistListItem.DistList_ID.strDistributionListID;
                                         objContactGroup.Save(f_tempFolderID);
@@ -687,7 +687,7 @@ namespace Office365EWSWriter
         {
             try
             {
-                System.Net.IPHostEntry i = System.Net.Dns.GetHostEntry("www.google.com");
+                System.Net.IPHostEntry i = System.Net.Dns.GetHostEntry(System.Configuration.ConfigurationManager.AppSettings["InternetCheckHost"] ?? "www.google.com");
                 return true;
             }
             catch (Exception)
