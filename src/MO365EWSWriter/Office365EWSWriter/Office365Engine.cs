@@ -3675,9 +3675,22 @@ namespace Office365EWSWriter
                 if (typeName == typeof(SerializeParams).FullName)
                     return typeof(SerializeParams);
                 Type objType = Type.GetType(typeName + ", " + assemblyName, false);
-                if (objType != null && (objType.IsPrimitive || objType == typeof(string) || objType == typeof(DateTime)))
+                if (objType != null && IsCarried(objType))
                     return objType;
                 throw new System.Runtime.Serialization.SerializationException("Unexpected type in serialized data: " + typeName);
+            }
+
+            /// <summary>
+            /// The types that a SerializeParams carries: primitives, strings, dates, the items of TORTEZA.SysMessagingItems,
+            /// and lists, arrays and nullables of those.
+            /// </summary>
+            private static bool IsCarried(Type p_objType)
+            {
+                if (p_objType.IsArray)
+                    return IsCarried(p_objType.GetElementType());
+                if (p_objType.IsGenericType && (p_objType.GetGenericTypeDefinition() == typeof(List<>) || p_objType.GetGenericTypeDefinition() == typeof(Nullable<>)))
+                    return IsCarried(p_objType.GetGenericArguments()[0]);
+                return p_objType.IsPrimitive || p_objType == typeof(string) || p_objType == typeof(DateTime) || p_objType.Namespace == typeof(GenericMessageItem).Namespace;
             }
         }
 
