@@ -9,7 +9,7 @@ namespace Microsoft.Exchange.WebServices.Data
 {
     public enum ExchangeVersion { Exchange2007_SP1, Exchange2010, Exchange2010_SP1, Exchange2010_SP2, Exchange2013, Exchange2013_SP1 }
 
-    public enum ConnectingIdType { PrincipalName, SID, SmtpAddress }
+    public enum ConnectingIdType { SmtpAddress }
 
     [Flags]
     public enum TraceFlags { None = 0, EwsRequest = 1, All = int.MaxValue }
@@ -37,12 +37,10 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         public ImpersonatedUserId(ConnectingIdType idType, string id)
         {
-            IdType = idType;
             Id = id;
         }
 
-        public ConnectingIdType IdType { get; }
-        public string Id { get; }
+        internal string Id { get; }
     }
 
     public class ServiceLocalException : Exception
@@ -76,11 +74,9 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         public ExchangeService(ExchangeVersion requestedServerVersion)
         {
-            RequestedServerVersion = requestedServerVersion;
             TraceFlags = TraceFlags.All;
         }
 
-        public ExchangeVersion RequestedServerVersion { get; }
         public Uri Url { get; set; }
         public ExchangeCredentials Credentials { get; set; }
         public ImpersonatedUserId ImpersonatedUserId { get; set; }

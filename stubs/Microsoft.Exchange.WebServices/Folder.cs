@@ -1,3 +1,4 @@
+// Part of the stand-in for the EWS Managed API and the Office 365 mailbox: see ExchangeService.cs.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -21,7 +22,7 @@ namespace Microsoft.Exchange.WebServices.Data
         }
 
         public string UniqueId { get; }
-        public WellKnownFolderName? FolderName { get; }
+        internal WellKnownFolderName? FolderName { get; }
 
         public static implicit operator FolderId(WellKnownFolderName folderName)
         {

@@ -1,3 +1,4 @@
+// Part of the stand-in for the EWS Managed API and the Office 365 mailbox: see ExchangeService.cs.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -53,11 +54,9 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         public MimeContent(string characterSet, byte[] content)
         {
-            CharacterSet = characterSet;
             Content = content;
         }
 
-        public string CharacterSet { get; }
         public byte[] Content { get; }
     }
 

@@ -1,3 +1,4 @@
+// Part of the stand-in for the EWS Managed API and the Office 365 mailbox: see ExchangeService.cs.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -6,7 +7,7 @@ namespace Microsoft.Exchange.WebServices.Data
 {
     public enum PhysicalAddressKey { Business, Home, Other }
     public enum EmailAddressKey { EmailAddress1, EmailAddress2, EmailAddress3 }
-    public enum ImAddressKey { ImAddress1, ImAddress2, ImAddress3 }
+    public enum ImAddressKey { ImAddress1 }
     public enum PhoneNumberKey
     {
         AssistantPhone, BusinessFax, BusinessPhone, BusinessPhone2, Callback, CarPhone, CompanyMainPhone, HomeFax, HomePhone, HomePhone2,

@@ -1,3 +1,4 @@
+// Part of the stand-in for the EWS Managed API and the Office 365 mailbox: see ExchangeService.cs.
 using System;
 using System.Collections.Generic;
 

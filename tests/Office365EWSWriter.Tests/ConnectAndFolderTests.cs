@@ -29,11 +29,12 @@ namespace Office365EWSWriter.Tests
         public void Authenticate_WithEmptyPassword_ReachesNoMailbox()
         {
             Office365Engine objEngine = TestMailbox.NewEngine();
-            ExchangeService objService = objEngine.Authenticate(TestMailbox.NewUser(), "", ExchangeVersion.Exchange2013_SP1);
+            string strUser = TestMailbox.NewUser();
+            ExchangeService objService = objEngine.Authenticate(strUser, "", ExchangeVersion.Exchange2013_SP1);
 
             Assert.Null(objEngine.AddFolder(new SysFolder { m_folderPath = "Migrated" }, objService));
-            ServiceRequestException objRefusal = Assert.Throws<ServiceRequestException>(() => EwsFolder.Bind(objService, WellKnownFolderName.MsgFolderRoot));
-            Assert.Contains("(401) Unauthorized", objRefusal.Message);
+            ExchangeService objSignedIn = objEngine.Authenticate(strUser, TestMailbox.Password, ExchangeVersion.Exchange2013_SP1);
+            Assert.Empty(TestMailbox.ChildrenOf(objSignedIn, WellKnownFolderName.MsgFolderRoot, "Migrated"));
         }
 
         [Fact]
