@@ -44,11 +44,17 @@ namespace Office365EWSWriter
         {
             try
             {
-                File.WriteAllText(fileName + ".txt", traceContent);
+                File.AppendAllText(fileName + ".txt", traceContent);
             }
             catch
             {
-                File.WriteAllText(fileName + ".txt", traceContent);
+                try
+                {
+                    File.AppendAllText(fileName + ".txt", traceContent);
+                }
+                catch
+                {
+                }
             }
         }
 

@@ -138,5 +138,17 @@ namespace Office365EWSWriter.Tests
             Assert.Contains("CreateFolder", strTrace);
             Assert.Contains(strName, strTrace);
         }
+
+        [Fact]
+        public void TraceListener_WhoseFileCanNotBeWritten_LetsTheRequestGoOn()
+        {
+            Office365Engine objEngine = TestMailbox.NewEngine();
+            ExchangeService objService = TestMailbox.SignIn(objEngine);
+            objService.TraceEnabled = true;
+            objService.TraceListener = new TraceListener();
+
+            using (new FileStream(TraceFlags.EwsRequest + ".txt", FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
+                Assert.Equal("Locked", objEngine.AddFolder(WellKnownFolderName.MsgFolderRoot, "Locked", "NOTE", objService).DisplayName);
+        }
     }
 }
