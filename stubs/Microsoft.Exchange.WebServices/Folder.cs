@@ -9,6 +9,10 @@ namespace Microsoft.Exchange.WebServices.Data
 
     public enum LogicalOperator { And, Or }
 
+    public enum ContainmentMode { Substring, FullString }
+
+    public enum ComparisonMode { IgnoreCase }
+
     public sealed class FolderId
     {
         public FolderId(string uniqueId)
@@ -105,22 +109,33 @@ namespace Microsoft.Exchange.WebServices.Data
     {
         internal abstract bool Matches(Folder p_objFolder);
 
-        /// <summary>Matches a folder whose property holds the value, case aside.</summary>
+        /// <summary>Matches a folder whose property holds the value (or, in FullString mode, is the value), case aside.</summary>
         public sealed class ContainsSubstring : SearchFilter
         {
             private readonly PropertyDefinition m_property;
             private readonly string m_strValue;
+            private readonly ContainmentMode m_containmentMode;
 
             public ContainsSubstring(PropertyDefinition propertyDefinition, string value)
+                : this(propertyDefinition, value, ContainmentMode.Substring, ComparisonMode.IgnoreCase)
+            {
+            }
+
+            public ContainsSubstring(PropertyDefinition propertyDefinition, string value, ContainmentMode containmentMode, ComparisonMode comparisonMode)
             {
                 m_property = propertyDefinition;
                 m_strValue = value;
+                m_containmentMode = containmentMode;
             }
 
             internal override bool Matches(Folder p_objFolder)
             {
                 string strProperty = m_property.GetValue(p_objFolder) as string;
-                return strProperty != null && m_strValue != null && strProperty.IndexOf(m_strValue, StringComparison.OrdinalIgnoreCase) >= 0;
+                if (strProperty == null || m_strValue == null)
+                    return false;
+                return m_containmentMode == ContainmentMode.FullString
+                    ? string.Equals(strProperty, m_strValue, StringComparison.OrdinalIgnoreCase)
+                    : strProperty.IndexOf(m_strValue, StringComparison.OrdinalIgnoreCase) >= 0;
             }
         }
 

@@ -43,10 +43,10 @@ namespace Microsoft.Exchange.WebServices.Data
         public BodyType BodyType { get; set; }
         public string Text { get; set; }
 
-        /// <summary>An HTML body of the text; none for a null text.</summary>
+        /// <summary>An HTML body of the text, even of a null text.</summary>
         public static implicit operator MessageBody(string textBody)
         {
-            return textBody == null ? null : new MessageBody(BodyType.HTML, textBody);
+            return new MessageBody(BodyType.HTML, textBody);
         }
     }
 
@@ -210,6 +210,12 @@ namespace Microsoft.Exchange.WebServices.Data
             Folder objFolder = objMailbox.GetFolder(parentFolderId);
             OnSaving(objFolder);
             objMailbox.SaveItem(this, objFolder);
+        }
+
+        /// <summary>Gets the item's properties from the mailbox, where this stand-in keeps the item whole.</summary>
+        public void Load()
+        {
+            Service.Call("GetItem", "ItemId=" + Id);
         }
 
         public void Update(ConflictResolutionMode conflictResolutionMode)

@@ -49,7 +49,7 @@ namespace Office365EWSWriter.Tests
         {
             string strEml = WriteEml("From: eve@contoso.test\r\nTo: old@contoso.test\r\nCc: oldcc@contoso.test\r\nSubject: Quarterly report\r\n\r\nNumbers.\r\n");
             byte[] arrMime = File.ReadAllBytes(strEml);
-            Mail objMail = new Mail { m_strEMLFilePath = strEml, Subject = "Quarterly report", FolderPath = @"Migrated\Inbox", To = "ann@contoso.test;bob@contoso.test", CC = "cy@contoso.test" };
+            Mail objMail = new Mail { m_strEMLFilePath = strEml, Subject = "Quarterly report", FolderPath = @"Migrated\Inbox", To = "ann@contoso.test;bob@contoso.test", CC = "cy@contoso.test", Body = "Numbers." };
             objMail.m_objMail_ID.m_objFolderID.m_strFolderID = "F1";
             objMail.m_objMail_ID.m_strMailID = "M1";
 
@@ -59,6 +59,7 @@ namespace Office365EWSWriter.Tests
             Assert.Equal(arrMime, objSaved.MimeContent.Content);
             Assert.Equal(new[] { "ann@contoso.test", "bob@contoso.test" }, objSaved.ToRecipients.Select(a => a.Address));
             Assert.Equal(new[] { "cy@contoso.test" }, objSaved.CcRecipients.Select(a => a.Address));
+            Assert.Equal(BodyType.Text, objSaved.Body.BodyType);
             Assert.Equal(ItemType.Mail, objInfo.Type);
             Assert.Equal("Quarterly report", objInfo.Subject);
             Assert.Equal(@"Migrated\Inbox", objInfo.FolderPath);
@@ -77,6 +78,7 @@ namespace Office365EWSWriter.Tests
             Assert.Null(objSaved.MimeContent);
             Assert.Equal("Retried", objSaved.Subject);
             Assert.Equal("Plain body", objSaved.Body.Text);
+            Assert.Equal(BodyType.Text, objSaved.Body.BodyType);
             Assert.Equal("ann@contoso.test", Assert.Single(objSaved.ToRecipients).Address);
         }
 
@@ -88,7 +90,7 @@ namespace Office365EWSWriter.Tests
             Mail objMail = new Mail
             {
                 Subject = "Fields", To = "ann@contoso.test,bob@contoso.test", CC = "cy@contoso.test", BCC = "di@contoso.test",
-                SenderName = "Eve", SenderEmailAddress = "eve@contoso.test", ByteArrHtmlBody = Encoding.GetEncoding(1251).GetBytes(strHtml),
+                SenderName = "Eve", SenderEmailAddress = "eve@contoso.test", SentOnBehalfOfEmailAddress = "boss@contoso.test", ByteArrHtmlBody = Encoding.GetEncoding(1251).GetBytes(strHtml),
                 Categories = "Red; Blue;Bad<Name", Importance = 2, Sensitivity = 2, UnRead = false, ReceivedDateTime = dtReceived,
                 FlagStatus = 2, FlagDueBy = new DateTime(2019, 8, 9)
             };
@@ -102,6 +104,7 @@ namespace Office365EWSWriter.Tests
             Assert.Equal("di@contoso.test", Assert.Single(objSaved.BccRecipients).Address);
             Assert.Equal("eve@contoso.test", objSaved.Sender.Address);
             Assert.Equal("Eve", objSaved.From.Name);
+            Assert.Equal("boss@contoso.test", objSaved.From.Address);
             Assert.Equal(new[] { "Red", "Blue" }, objSaved.Categories);
             Assert.Equal(Importance.High, objSaved.Importance);
             Assert.Equal(Sensitivity.Private, objSaved.Sensitivity);
@@ -109,6 +112,17 @@ namespace Office365EWSWriter.Tests
             Assert.Equal(ItemFlagStatus.Flagged, objSaved.Flag.FlagStatus);
             Assert.Equal(new DateTime(2019, 8, 9), objSaved.Flag.DueDate);
             Assert.Contains(objSaved.ExtendedProperties, p => p.PropertyDefinition.Tag == 0x0E06 && (string)p.Value == "2019-08-05T10:00:00Z");
+        }
+
+        [Fact]
+        public void Mail_FromFields_TakesTheCharsetOfAMetaTagWithMoreAttributesAndASlash()
+        {
+            string strHtml = "<html><head><meta charset=\"utf-8\" name=\"x\" /></head><body>Grüße</body></html>";
+            Mail objMail = new Mail { Subject = "Charset", ByteArrHtmlBody = Encoding.UTF8.GetBytes(strHtml) };
+
+            EmailMessage objSaved = Export<EmailMessage>(m_objMailFolder, objMail, out ItemInfo objInfo);
+
+            Assert.Contains("<body>Grüße</body>", objSaved.Body.Text);
         }
 
         [Fact]

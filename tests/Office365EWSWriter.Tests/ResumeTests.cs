@@ -54,7 +54,7 @@ namespace Office365EWSWriter.Tests
         }
 
         [Fact]
-        public void DeSerializeObjects_AfterStopExportProcess_BringsBackNothing()
+        public void DeSerializeObjects_AfterStopExportProcess_BringsBackNothingAndKeepsTheFile()
         {
             m_objEngine.SeriliazeFailedObject(m_strKeptFile, new SerializeParams { GenericMessageItem = new Mail { Subject = "Kept" } });
 
@@ -62,16 +62,17 @@ namespace Office365EWSWriter.Tests
             m_objEngine.DeSerializeObjects(m_strKeptFile);
 
             Assert.Empty(m_arrResumed);
-            Assert.False(File.Exists(m_strKeptFile));
+            Assert.True(File.Exists(m_strKeptFile));
         }
 
         [Fact]
-        public void DeSerializeObjects_RefusesAFileThatHoldsAnotherType()
+        public void DeSerializeObjects_RefusesAFileThatHoldsAnotherTypeAndKeepsIt()
         {
             m_objEngine.SeriliazeFailedObject(m_strKeptFile, new SerializeParams { GenericMessageItem = new ForeignItem { Subject = "Smuggled" } });
 
             Assert.False(m_objEngine.DeSerializeObjects(m_strKeptFile));
             Assert.Empty(m_arrResumed);
+            Assert.True(File.Exists(m_strKeptFile));
         }
     }
 }

@@ -62,6 +62,7 @@ namespace Office365EWSWriter
             m_strInvalidCharacters = new string(Path.GetInvalidPathChars());
             m_strInvalidCharacters = m_strInvalidCharacters.Replace("<", "");
             m_strInvalidCharacters = m_strInvalidCharacters.Replace(">", "");
+            m_strInvalidCharacters = m_strInvalidCharacters.Replace("\"", "").Replace("|", "").Replace("\t", "").Replace("\r", "").Replace("\n", "");
             m_strInvalidCharacters = "[" + m_strInvalidCharacters + "]";
             m_regEx = null;
 
@@ -751,7 +752,7 @@ namespace Office365EWSWriter
                         { 
                             //To add existing folder find the folder and move to its folder ID
                             List<SearchFilter> arrFilter = new List<SearchFilter>();
-                            arrFilter.Add(new SearchFilter.ContainsSubstring(FolderSchema.DisplayName, strFolderName));
+                            arrFilter.Add(new SearchFilter.ContainsSubstring(FolderSchema.DisplayName, strFolderName, ContainmentMode.FullString, ComparisonMode.IgnoreCase));
                             SearchFilter sf = new SearchFilter.SearchFilterCollection(LogicalOperator.Or, arrFilter.ToArray());
                             FindFoldersResults allFolders = p_objExchangeService.FindFolders(objParentFolder.Id, sf, new FolderView(10));
                             if (allFolders != null)
@@ -831,7 +832,7 @@ namespace Office365EWSWriter
             {
                 //To add existing folder find the folder and move to its folder ID
                 List<SearchFilter> arrFilter = new List<SearchFilter>();
-                arrFilter.Add(new SearchFilter.ContainsSubstring(FolderSchema.DisplayName, p_FolderName));
+                arrFilter.Add(new SearchFilter.ContainsSubstring(FolderSchema.DisplayName, p_FolderName, ContainmentMode.FullString, ComparisonMode.IgnoreCase));
                 SearchFilter sf = new SearchFilter.SearchFilterCollection(LogicalOperator.Or, arrFilter.ToArray());
                 FindFoldersResults allFolders = p_objExchangeService.FindFolders(p_ParentFolderID, sf, new FolderView(10));
                 if (allFolders != null)
@@ -901,9 +902,11 @@ namespace Office365EWSWriter
             }
             catch (Exception exFolderExists)
             {
+                if (objRootFolder == null)
+                    return objNewFolder;
                 //To add existing folder find the folder and move to its folder ID
                 List<SearchFilter> arrFilter = new List<SearchFilter>();
-                arrFilter.Add(new SearchFilter.ContainsSubstring(FolderSchema.DisplayName, p_FolderName));
+                arrFilter.Add(new SearchFilter.ContainsSubstring(FolderSchema.DisplayName, p_FolderName, ContainmentMode.FullString, ComparisonMode.IgnoreCase));
                 SearchFilter sf = new SearchFilter.SearchFilterCollection(LogicalOperator.Or, arrFilter.ToArray());
                 FindFoldersResults allFolders = p_objExchangeService.FindFolders(objRootFolder.Id, sf, new FolderView(10));
                 if (allFolders != null)
@@ -1055,8 +1058,8 @@ namespace Office365EWSWriter
                                         string strHtml = strResult.Substring(iIndex, strResult.Length - iIndex);
                                         iIndex = iIndex + 8; //lenght of charset=
 
-                                        int iLast = strHtml.IndexOf(">");
-                                        iLast = iLast - 8; //lenght of charset=
+                                        int iLast = strHtml.IndexOfAny(new char[] { '>', '/', ' ', '\t', '\r', '\n' }, 8);
+                                        iLast = (iLast < 0 ? strHtml.Length : iLast) - 8; //lenght of charset=
 
                                         string strencoding = strResult.Substring(iIndex, iLast);
                                         ///HTML encoding in some time comes as [charset="utf-8]
@@ -1111,7 +1114,7 @@ namespace Office365EWSWriter
                                     TORTEZA.MessagingHelper.MailManipulator objMailMani = new TORTEZA.MessagingHelper.MailManipulator();
 
                                     objEWSMailItem.Body = objMailMani.Convert_RTF_to_HTML_UsingAspose(p_tempMail.RTFBody);
-                                    if (objEWSMailItem.Body == null)
+                                    if (objEWSMailItem.Body == null || string.IsNullOrEmpty(objEWSMailItem.Body.Text))
                                     {
                                         ///CR 1196 - Special characters causing failure.
                                         newRTFBox.Rtf = m_regEx.Replace(p_tempMail.RTFBody, m_replacementString);
@@ -1132,7 +1135,7 @@ namespace Office365EWSWriter
                                 if (p_tempMail.Body != null && p_tempMail.Body != "")
                                     ///CR1196
                                     ///Invalid character in the email resulting in faliure
-                                    objEWSMailItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(p_tempMail.Body, m_replacementString);
+                                    objEWSMailItem.Body = new Microsoft.Exchange.WebServices.Data.MessageBody(BodyType.Text, m_regEx.Replace(p_tempMail.Body, m_replacementString));
                                
                                 if(!string.IsNullOrEmpty(p_tempMail.Body) && objEWSMailItem.Body.Text.Contains("\xfffe"))
                                 {
@@ -1257,7 +1260,7 @@ namespace Office365EWSWriter
 
                         if (!string.IsNullOrEmpty(p_tempMail.SenderName))
                         {
-                            objEWSMailItem.From = new EmailAddress();
+                            objEWSMailItem.From = objEWSMailItem.From ?? new EmailAddress();
                             ///CR1196
                             ///Invalid character in the email resulting in faliure
                             objEWSMailItem.From.Name = m_regEx.Replace(p_tempMail.SenderName, m_replacementString);
@@ -1301,8 +1304,8 @@ namespace Office365EWSWriter
                                     string strHtml = strResult.Substring(iIndex, strResult.Length - iIndex);
                                     iIndex = iIndex + 8; //lenght of charset=
 
-                                    int iLast = strHtml.IndexOf(">");
-                                    iLast = iLast - 8; //lenght of charset=
+                                    int iLast = strHtml.IndexOfAny(new char[] { '>', '/', ' ', '\t', '\r', '\n' }, 8);
+                                    iLast = (iLast < 0 ? strHtml.Length : iLast) - 8; //lenght of charset=
 
                                     string strencoding = strResult.Substring(iIndex, iLast);
                                  
@@ -1358,7 +1361,7 @@ namespace Office365EWSWriter
                                 TORTEZA.MessagingHelper.MailManipulator objMailMani = new TORTEZA.MessagingHelper.MailManipulator();
 
                                 objEWSMailItem.Body = objMailMani.Convert_RTF_to_HTML_UsingAspose(p_tempMail.RTFBody);
-                                if (objEWSMailItem.Body == null)
+                                if (objEWSMailItem.Body == null || string.IsNullOrEmpty(objEWSMailItem.Body.Text))
                                 {
                                     ///CR 1196 - Special characters causing failure.
                                     string strRTFBody = m_regEx.Replace(p_tempMail.RTFBody, m_replacementString);
@@ -1381,7 +1384,7 @@ namespace Office365EWSWriter
                             if (p_tempMail.Body != null && p_tempMail.Body != "")
                                 ///CR1196
                                 ///Invalid character in the email resulting in faliure
-                                objEWSMailItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(p_tempMail.Body, m_replacementString);
+                                objEWSMailItem.Body = new Microsoft.Exchange.WebServices.Data.MessageBody(BodyType.Text, m_regEx.Replace(p_tempMail.Body, m_replacementString));
 
                             if (!string.IsNullOrEmpty(p_tempMail.Body) && objEWSMailItem.Body.Text.Contains("\xfffe"))
                             {
@@ -2032,6 +2035,7 @@ namespace Office365EWSWriter
                     {
                         char[] mySplitter = { ';', ',' };
                         String[] Temp = f_sysContactItem.Children.Split(mySplitter, StringSplitOptions.RemoveEmptyEntries);
+                        objCntToInsert.Children.Clear();
                         foreach (String objChildren in Temp)
                         {
                             ///CR1196
@@ -3749,7 +3753,7 @@ namespace Office365EWSWriter
             {
                 if (objFileStream != null)
                     objFileStream.Close();
-                if (File.Exists(SerializeobjPath))
+                if (isSuccess && !this.isExportStopped && File.Exists(SerializeobjPath))
                 {
                     File.Delete(SerializeobjPath);
                 }
