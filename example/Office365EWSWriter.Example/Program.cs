@@ -91,7 +91,11 @@ namespace Office365EWSWriter.Example
             {
                 Console.WriteLine(objFolder.DisplayName + " (" + objFolder.FolderClass + "):");
                 foreach (Item objItem in objService.FindItems(objFolder.Id, new ItemView(100)).Items)
+                {
+                    // A find returns neither a group's members nor a recurrence: the item is loaded whole first.
+                    objItem.Load();
                     Console.WriteLine("  " + objItem.GetType().Name + ": " + Describe(objItem));
+                }
             }
             return 0;
         }
