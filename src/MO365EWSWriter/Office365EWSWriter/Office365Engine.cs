@@ -1043,7 +1043,7 @@ namespace Office365EWSWriter
                             {
                                 if (p_tempMail.ByteArrHtmlBody != null)
                                 {
-                                    byte[] inHtmlBytes = (byte[])p_tempMail.ByteArrHtmlBody;
+                                    byte[] inHtmlBytes = p_tempMail.ByteArrHtmlBody;
 
                                     if (p_tempMail.InternetCodepage > 0)
                                         strResult = Encoding.GetEncoding(p_tempMail.InternetCodepage).GetString(inHtmlBytes);
@@ -1085,7 +1085,7 @@ namespace Office365EWSWriter
                                     if (p_tempMail.ByteArrHtmlBody != null)
                                     {
 
-                                        byte[] inHtmlBytes = (byte[])p_tempMail.ByteArrHtmlBody;
+                                        byte[] inHtmlBytes = p_tempMail.ByteArrHtmlBody;
 
                                         if (p_tempMail.InternetCodepage > 0)
                                             strResult = Encoding.GetEncoding(p_tempMail.InternetCodepage).GetString(inHtmlBytes);
@@ -1093,13 +1093,13 @@ namespace Office365EWSWriter
                                             strResult = Encoding.Default.GetString(inHtmlBytes);
                                         ///CR1196
                                         ///Invalid character in the email resulting in failure
-                                        objEWSMailItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(strResult, m_replacementString);
+                                        objEWSMailItem.Body = m_regEx.Replace(strResult, m_replacementString);
                                     }
                                     else
                                     {
                                         ///CR1196
                                         ///Invalid character in the email resulting in faliure
-                                        objEWSMailItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(p_tempMail.HTMLBody, m_replacementString);
+                                        objEWSMailItem.Body = m_regEx.Replace(p_tempMail.HTMLBody, m_replacementString);
                                     }
                                     objEWSMailItem.Body.BodyType = BodyType.HTML;
                                 }
@@ -1122,7 +1122,7 @@ namespace Office365EWSWriter
                                         if (!string.IsNullOrEmpty(newRTFBox.Rtf))
                                         {
                                             byte[] data = Encoding.UTF8.GetBytes(newRTFBox.Rtf);
-                                            objEWSMailItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)newRTFBox.Rtf;
+                                            objEWSMailItem.Body = newRTFBox.Rtf;
                                             data = null;
                                         }
                                         newRTFBox.Dispose();
@@ -1288,7 +1288,7 @@ namespace Office365EWSWriter
                         {
                             if (p_tempMail.ByteArrHtmlBody != null)
                             {
-                                byte[] inHtmlBytes = (byte[])p_tempMail.ByteArrHtmlBody;
+                                byte[] inHtmlBytes = p_tempMail.ByteArrHtmlBody;
 
                                 if (p_tempMail.InternetCodepage > 0)
                                     strResult = Encoding.GetEncoding(p_tempMail.InternetCodepage).GetString(inHtmlBytes);
@@ -1332,7 +1332,7 @@ namespace Office365EWSWriter
                                 if (p_tempMail.ByteArrHtmlBody != null)
                                 {
 
-                                    byte[] inHtmlBytes = (byte[])p_tempMail.ByteArrHtmlBody;
+                                    byte[] inHtmlBytes = p_tempMail.ByteArrHtmlBody;
 
                                     if (p_tempMail.InternetCodepage > 0)
                                         strResult = Encoding.GetEncoding(p_tempMail.InternetCodepage).GetString(inHtmlBytes);
@@ -1340,13 +1340,13 @@ namespace Office365EWSWriter
                                         strResult = Encoding.Default.GetString(inHtmlBytes);
                                     ///CR1196
                                     ///Invalid character in the email resulting in failure
-                                    objEWSMailItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(strResult, m_replacementString);
+                                    objEWSMailItem.Body = m_regEx.Replace(strResult, m_replacementString);
                                 }
                                 else
                                 {
                                     ///CR1196
                                     ///Invalid character in the email resulting in faliure
-                                    objEWSMailItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(p_tempMail.HTMLBody, m_replacementString);
+                                    objEWSMailItem.Body = m_regEx.Replace(p_tempMail.HTMLBody, m_replacementString);
                                 }
                                 objEWSMailItem.Body.BodyType = BodyType.HTML;
                             }
@@ -1371,7 +1371,7 @@ namespace Office365EWSWriter
                                     if (!string.IsNullOrEmpty(newRTFBox.Rtf))
                                     {
                                         byte[] data = Encoding.UTF8.GetBytes(newRTFBox.Rtf);
-                                        objEWSMailItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)newRTFBox.Rtf;
+                                        objEWSMailItem.Body = newRTFBox.Rtf;
                                         data = null;
                                     }
                                     newRTFBox.Dispose();
@@ -1618,7 +1618,7 @@ namespace Office365EWSWriter
                         if (f_sysContactItem.HTMLBody != null)
                             ///CR1196
                             ///Invalid character in the email resulting in faliure
-                            objCntToInsert.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(f_sysContactItem.HTMLBody, m_replacementString);
+                            objCntToInsert.Body = m_regEx.Replace(f_sysContactItem.HTMLBody, m_replacementString);
                         else if (f_sysContactItem.RTFBody != null)
                         {
                             MailManipulator objMailManipulator = new MailManipulator();
@@ -1627,7 +1627,7 @@ namespace Office365EWSWriter
                             {
                                 ///CR1196
                                 ///Invalid character in the email resulting in faliure
-                                objCntToInsert.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(strBody, m_replacementString);
+                                objCntToInsert.Body = m_regEx.Replace(strBody, m_replacementString);
                                 objCntToInsert.Body.BodyType = Microsoft.Exchange.WebServices.Data.BodyType.HTML;
                             }
                             else
@@ -1636,7 +1636,7 @@ namespace Office365EWSWriter
                                 ///CR1196
                                 ///Invalid character in the email resulting in faliure
                                 newRTFBox.Rtf = m_regEx.Replace(f_sysContactItem.RTFBody, m_replacementString);
-                                objCntToInsert.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)newRTFBox.Text;
+                                objCntToInsert.Body = newRTFBox.Text;
                                 newRTFBox.Dispose();
                             }
                         }
@@ -1646,7 +1646,7 @@ namespace Office365EWSWriter
                             {
                                 ///CR1196
                                 ///Invalid character in the email resulting in faliure
-                                objCntToInsert.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(f_sysContactItem.Body, m_replacementString);
+                                objCntToInsert.Body = m_regEx.Replace(f_sysContactItem.Body, m_replacementString);
                             }
                         }
 
@@ -2165,7 +2165,7 @@ namespace Office365EWSWriter
                     {
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objCntToInsert.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(p_sysDistListItem.HTMLBody, m_replacementString);
+                        objCntToInsert.Body = m_regEx.Replace(p_sysDistListItem.HTMLBody, m_replacementString);
                         objCntToInsert.Body.BodyType = Microsoft.Exchange.WebServices.Data.BodyType.HTML;
                     }
                     else if (p_sysDistListItem.RTFBody != null && p_sysDistListItem.RTFBody != "")
@@ -2176,7 +2176,7 @@ namespace Office365EWSWriter
                         {
                             ///CR1196
                             ///Invalid character in the email resulting in faliure
-                            objCntToInsert.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(strBody, m_replacementString);
+                            objCntToInsert.Body = m_regEx.Replace(strBody, m_replacementString);
                             objCntToInsert.Body.BodyType = Microsoft.Exchange.WebServices.Data.BodyType.HTML;
                         }
                         else
@@ -2185,7 +2185,7 @@ namespace Office365EWSWriter
                             ///CR1196
                             ///Invalid character in the email resulting in faliure
                             newRTFBox.Rtf = m_regEx.Replace(p_sysDistListItem.RTFBody, m_replacementString);
-                            objCntToInsert.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)newRTFBox.Text;
+                            objCntToInsert.Body = newRTFBox.Text;
                             newRTFBox.Dispose();
                         }
                     }
@@ -2195,7 +2195,7 @@ namespace Office365EWSWriter
                         {
                             ///CR1196
                             ///Invalid character in the email resulting in faliure
-                            objCntToInsert.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(p_sysDistListItem.Body, m_replacementString);
+                            objCntToInsert.Body = m_regEx.Replace(p_sysDistListItem.Body, m_replacementString);
                             objCntToInsert.Body.BodyType = Microsoft.Exchange.WebServices.Data.BodyType.Text;
                         }
 
@@ -2271,7 +2271,7 @@ namespace Office365EWSWriter
                         {
                             ///CR1196
                             ///Invalid character in the email resulting in faliure
-                            objEWSAppointmentItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(p_sysAppointmentItem.HTMLBody, m_replacementString);
+                            objEWSAppointmentItem.Body = m_regEx.Replace(p_sysAppointmentItem.HTMLBody, m_replacementString);
                             objEWSAppointmentItem.Body.BodyType = Microsoft.Exchange.WebServices.Data.BodyType.HTML;
                         }
                         else if (p_sysAppointmentItem.RTFBody != null && p_sysAppointmentItem.RTFBody != "")
@@ -2282,7 +2282,7 @@ namespace Office365EWSWriter
                             {
                                 ///CR1196
                                 ///Invalid character in the email resulting in faliure
-                                objEWSAppointmentItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(strBody, m_replacementString);
+                                objEWSAppointmentItem.Body = m_regEx.Replace(strBody, m_replacementString);
                                 objEWSAppointmentItem.Body.BodyType = Microsoft.Exchange.WebServices.Data.BodyType.HTML;
                             }
                             else
@@ -2291,7 +2291,7 @@ namespace Office365EWSWriter
                                 ///CR1196
                                 ///Invalid character in the email resulting in faliure
                                 newRTFBox.Rtf = m_regEx.Replace(p_sysAppointmentItem.RTFBody, m_replacementString);
-                                objEWSAppointmentItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)newRTFBox.Text;
+                                objEWSAppointmentItem.Body = newRTFBox.Text;
                                 newRTFBox.Dispose();
                             }
 
@@ -2302,7 +2302,7 @@ namespace Office365EWSWriter
                             {
                                 ///CR1196
                                 ///Invalid character in the email resulting in faliure
-                                objEWSAppointmentItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(p_sysAppointmentItem.Body, m_replacementString);
+                                objEWSAppointmentItem.Body = m_regEx.Replace(p_sysAppointmentItem.Body, m_replacementString);
                                 objEWSAppointmentItem.Body.BodyType = Microsoft.Exchange.WebServices.Data.BodyType.Text;
                             }
                         }
@@ -2734,7 +2734,7 @@ namespace Office365EWSWriter
                         {
                             ///CR1196
                             ///Invalid character in the email resulting in faliure
-                            objEWSTaskItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(p_sysTaskItem.HTMLBody, m_replacementString);
+                            objEWSTaskItem.Body = m_regEx.Replace(p_sysTaskItem.HTMLBody, m_replacementString);
                             objEWSTaskItem.Body.BodyType = Microsoft.Exchange.WebServices.Data.BodyType.HTML;
                         }
                         else if (p_sysTaskItem.RTFBody != null && p_sysTaskItem.RTFBody != "")
@@ -2746,7 +2746,7 @@ namespace Office365EWSWriter
                             {
                                 ///CR1196
                                 ///Invalid character in the email resulting in faliure
-                                objEWSTaskItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(strBody, m_replacementString);
+                                objEWSTaskItem.Body = m_regEx.Replace(strBody, m_replacementString);
                                 objEWSTaskItem.Body.BodyType = Microsoft.Exchange.WebServices.Data.BodyType.HTML;
                             }
                             else
@@ -2755,7 +2755,7 @@ namespace Office365EWSWriter
                                 ///CR1196
                                 ///Invalid character in the email resulting in faliure
                                 newRTFBox.Rtf = m_regEx.Replace(p_sysTaskItem.RTFBody, m_replacementString);
-                                objEWSTaskItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)newRTFBox.Text;
+                                objEWSTaskItem.Body = newRTFBox.Text;
                                 newRTFBox.Dispose();
                             }
                         }
@@ -2765,7 +2765,7 @@ namespace Office365EWSWriter
                             {
                                 ///CR1196
                                 ///Invalid character in the email resulting in faliure
-                                objEWSTaskItem.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)m_regEx.Replace(p_sysTaskItem.Body, m_replacementString);
+                                objEWSTaskItem.Body = m_regEx.Replace(p_sysTaskItem.Body, m_replacementString);
                                 objEWSTaskItem.Body.BodyType = Microsoft.Exchange.WebServices.Data.BodyType.Text;
                             }
                         }
@@ -3083,7 +3083,7 @@ namespace Office365EWSWriter
                             if (p_sysAppointmentItem.RecurrenceObject.MonthlyRecurrence.RecSubType == RecSubType.DAY)
                             {
                                 objRecurrence = new Microsoft.Exchange.WebServices.Data.Recurrence.MonthlyPattern(p_sysAppointmentItem.RecurrenceObject.RecurrenceStartDate,
-                                                                                            (int)p_sysAppointmentItem.RecurrenceObject.MonthlyRecurrence.Interval, int.Parse(p_sysAppointmentItem.RecurrenceObject.MonthlyRecurrence.DayOfMonth));
+                                                                                            p_sysAppointmentItem.RecurrenceObject.MonthlyRecurrence.Interval, int.Parse(p_sysAppointmentItem.RecurrenceObject.MonthlyRecurrence.DayOfMonth));
                             }
                             else
                             {
@@ -3122,7 +3122,7 @@ namespace Office365EWSWriter
                         case RecType.Weekly: //Weekly Handled
                             objWeekDays = getWeekDays(p_sysAppointmentItem.RecurrenceObject.WeeklyRecurrence.WeekDays);
 
-                            objRecurrence = new Microsoft.Exchange.WebServices.Data.Recurrence.WeeklyPattern(p_sysAppointmentItem.RecurrenceObject.RecurrenceStartDate, (int)p_sysAppointmentItem.RecurrenceObject.WeeklyRecurrence.Interval, objWeekDays);
+                            objRecurrence = new Microsoft.Exchange.WebServices.Data.Recurrence.WeeklyPattern(p_sysAppointmentItem.RecurrenceObject.RecurrenceStartDate, p_sysAppointmentItem.RecurrenceObject.WeeklyRecurrence.Interval, objWeekDays);
 
                             if (p_sysAppointmentItem.RecurrenceObject.WeeklyRecurrence.NoEndDate || p_sysAppointmentItem.RecurrenceObject.RecurrenceStartDate > p_sysAppointmentItem.RecurrenceObject.RecurrenceEndDate)
                             {
@@ -3518,7 +3518,7 @@ namespace Office365EWSWriter
 
                 for (int t = 0; t < iTotalCount; t++)
                 {
-                    strWeekDays = arrSplitter[t].ToString();
+                    strWeekDays = arrSplitter[t];
                     try
                     {
                         if (strWeekDays.Contains("."))

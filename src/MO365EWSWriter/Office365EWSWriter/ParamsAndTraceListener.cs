@@ -37,7 +37,7 @@ namespace Office365EWSWriter
 
         public void Trace(string traceType, string traceMessage)
         {
-            CreateXMLTextFile(traceType, traceMessage.ToString());
+            CreateXMLTextFile(traceType, traceMessage);
         }
 
         void CreateXMLTextFile(string fileName, string traceContent)
