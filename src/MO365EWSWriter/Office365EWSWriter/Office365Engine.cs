@@ -135,7 +135,7 @@ namespace Office365EWSWriter
                                 objExchangeservice.TraceEnabled = false;
                             }
 
-                            Folder objRoot = Folder.Bind(objExchangeservice, WellKnownFolderName.MsgFolderRoot);
+                            Folder.Bind(objExchangeservice, WellKnownFolderName.MsgFolderRoot);
                         }
                     }
                 }
@@ -206,7 +206,7 @@ namespace Office365EWSWriter
                                 objExchangeservice.TraceEnabled = false;
                             }
 
-                            Folder objRoot = Folder.Bind(objExchangeservice, WellKnownFolderName.MsgFolderRoot);
+                            Folder.Bind(objExchangeservice, WellKnownFolderName.MsgFolderRoot);
                         }
                     }
                 }
@@ -423,7 +423,6 @@ namespace Office365EWSWriter
                                         f_itemInfo.FolderPath = objTaskItem.FolderPath;
                                         f_itemInfo.ExportedEntryID = objTaskItem.Task_ID.m_objFolderID.m_strFolderID + "_" + objTaskItem.Task_ID.strTaskID;
                                         objTask.Save(f_tempFolderID);
-                                        DateTime dtCompletedInfo = objTaskItem.DateCompleted;
                                         if (objTaskItem.DateCompleted > DateTime.MinValue)
                                         {
                                             objTask.CompleteDate = objTaskItem.DateCompleted;
@@ -522,7 +521,6 @@ namespace Office365EWSWriter
                                             break;
                                         case "TORTEZA.SYSMESSAGINGITEMS.TASKITEM":
                                             objTask.Save(WellKnownFolderName.Tasks);
-                                            DateTime dtCompInfo = objTaskItem.DateCompleted;
                                             if (objTaskItem.DateCompleted > DateTime.MinValue)
                                             {
                                                 objTask.CompleteDate = objTaskItem.DateCompleted;
@@ -688,7 +686,7 @@ namespace Office365EWSWriter
         {
             try
             {
-                System.Net.IPHostEntry i = System.Net.Dns.GetHostEntry(System.Configuration.ConfigurationManager.AppSettings["InternetCheckHost"] ?? "www.google.com");
+                System.Net.Dns.GetHostEntry(System.Configuration.ConfigurationManager.AppSettings["InternetCheckHost"] ?? "www.google.com");
                 return true;
             }
             catch (Exception)
@@ -1121,9 +1119,7 @@ namespace Office365EWSWriter
                                         ///CR 1196 - ASSIGNING RTF WITH HTML because it has rendering imbalance on outlook.
                                         if (!string.IsNullOrEmpty(newRTFBox.Rtf))
                                         {
-                                            byte[] data = Encoding.UTF8.GetBytes(newRTFBox.Rtf);
                                             objEWSMailItem.Body = newRTFBox.Rtf;
-                                            data = null;
                                         }
                                         newRTFBox.Dispose();
                                     }
@@ -1370,9 +1366,7 @@ namespace Office365EWSWriter
                                     ///CR 1196 - ASSIGNING RTF WITH HTML because it has rendering imbalance on outlook.
                                     if (!string.IsNullOrEmpty(newRTFBox.Rtf))
                                     {
-                                        byte[] data = Encoding.UTF8.GetBytes(newRTFBox.Rtf);
                                         objEWSMailItem.Body = newRTFBox.Rtf;
-                                        data = null;
                                     }
                                     newRTFBox.Dispose();
                                 }
@@ -2721,7 +2715,6 @@ namespace Office365EWSWriter
             {
                 if (p_sysTaskItem != null)
                 {
-                    DateTime dTemp = p_sysTaskItem.CommonStart;
                     if (p_sysTaskItem.CommonStart != DateTime.MinValue)
                         objEWSTaskItem.StartDate = p_sysTaskItem.CommonStart;
 
@@ -2795,7 +2788,6 @@ namespace Office365EWSWriter
                                 break;
                         }
                     }
-                    var statusobj = p_sysTaskItem.Status;
                     switch(p_sysTaskItem.Status)
                     {
                         case Status.NotStarted:
@@ -2870,7 +2862,6 @@ namespace Office365EWSWriter
                     if (p_sysTaskItem.StartDate > DateTime.MinValue)
                         objEWSTaskItem.StartDate = p_sysTaskItem.StartDate;
 
-                    DateTime dtCompletedInfo = p_sysTaskItem.DateCompleted;
                     if (p_sysTaskItem.DateCompleted > DateTime.MinValue)
                         objEWSTaskItem.CompleteDate = p_sysTaskItem.DateCompleted;
 
