@@ -1152,9 +1152,9 @@ namespace Office365EWSWriter
                                 foreach (string strCategorie in strArrCategories)
                                 {
                                     string str = strCategorie.Trim();
-                                    bool chN = str.All(c => char.IsLetterOrDigit(c) || c.Equals('_') || c.Equals(' ') || c.Equals('/') || c.Equals('&'));
+                                    bool isValidCategory = str.All(c => char.IsLetterOrDigit(c) || c.Equals('_') || c.Equals(' ') || c.Equals('/') || c.Equals('&'));
                                     str = m_regEx.Replace(str, m_replacementString);
-                                    if (chN && !string.IsNullOrEmpty(str))
+                                    if (isValidCategory && !string.IsNullOrEmpty(str))
                                     {
                                       objEWSMailItem.Categories.Add(str);
                                     }
@@ -1270,9 +1270,9 @@ namespace Office365EWSWriter
                             foreach (string strCategorie in strArrCategories)
                             {
                                 string str = strCategorie.Trim();
-                                bool chN = str.All(c => char.IsLetterOrDigit(c) || c.Equals('_') || c.Equals(' ') || c.Equals('&'));
+                                bool isValidCategory = str.All(c => char.IsLetterOrDigit(c) || c.Equals('_') || c.Equals(' ') || c.Equals('&'));
                                 str = m_regEx.Replace(str, m_replacementString);
-                                if (chN && !string.IsNullOrEmpty(str))
+                                if (isValidCategory && !string.IsNullOrEmpty(str))
                                 {
                                     objEWSMailItem.Categories.Add(str);
                                 }
@@ -1649,81 +1649,81 @@ namespace Office365EWSWriter
                     {
                     }
 
-                    PhysicalAddressEntry objPhyAdd = new PhysicalAddressEntry();
+                    PhysicalAddressEntry objBusinessAdd = new PhysicalAddressEntry();
                     if (!string.IsNullOrEmpty(f_sysContactItem.BusinessAddressCity))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objPhyAdd.City = m_regEx.Replace(f_sysContactItem.BusinessAddressCity, m_replacementString);
+                        objBusinessAdd.City = m_regEx.Replace(f_sysContactItem.BusinessAddressCity, m_replacementString);
                     if (!string.IsNullOrEmpty(f_sysContactItem.BusinessAddressState))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objPhyAdd.State = m_regEx.Replace(f_sysContactItem.BusinessAddressState, m_replacementString);
+                        objBusinessAdd.State = m_regEx.Replace(f_sysContactItem.BusinessAddressState, m_replacementString);
                     if (!string.IsNullOrEmpty(f_sysContactItem.BusinessAddressStreet))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objPhyAdd.Street = m_regEx.Replace(f_sysContactItem.BusinessAddressStreet, m_replacementString);
+                        objBusinessAdd.Street = m_regEx.Replace(f_sysContactItem.BusinessAddressStreet, m_replacementString);
                     if (!string.IsNullOrEmpty(f_sysContactItem.BusinessAddressPostalCode))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objPhyAdd.PostalCode = m_regEx.Replace(f_sysContactItem.BusinessAddressPostalCode, m_replacementString);
+                        objBusinessAdd.PostalCode = m_regEx.Replace(f_sysContactItem.BusinessAddressPostalCode, m_replacementString);
                     if (!string.IsNullOrEmpty(f_sysContactItem.BusinessAddressCountry))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objPhyAdd.CountryOrRegion = m_regEx.Replace(f_sysContactItem.BusinessAddressCountry, m_replacementString);
+                        objBusinessAdd.CountryOrRegion = m_regEx.Replace(f_sysContactItem.BusinessAddressCountry, m_replacementString);
                     if (!string.IsNullOrEmpty(f_sysContactItem.BusinessHomePage))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
                         objCntToInsert.BusinessHomePage = m_regEx.Replace(f_sysContactItem.BusinessHomePage, m_replacementString);
-                    objCntToInsert.PhysicalAddresses[PhysicalAddressKey.Business] = objPhyAdd;
+                    objCntToInsert.PhysicalAddresses[PhysicalAddressKey.Business] = objBusinessAdd;
 
-                    PhysicalAddressEntry objPhyAdd1 = new PhysicalAddressEntry();
+                    PhysicalAddressEntry objHomeAdd = new PhysicalAddressEntry();
 
 
 
                     if (!string.IsNullOrEmpty(f_sysContactItem.HomeAddressCity))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objPhyAdd1.City = m_regEx.Replace(f_sysContactItem.HomeAddressCity, m_replacementString);
+                        objHomeAdd.City = m_regEx.Replace(f_sysContactItem.HomeAddressCity, m_replacementString);
                     if (!string.IsNullOrEmpty(f_sysContactItem.HomeAddressState))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objPhyAdd1.State = m_regEx.Replace(f_sysContactItem.HomeAddressState, m_replacementString);
+                        objHomeAdd.State = m_regEx.Replace(f_sysContactItem.HomeAddressState, m_replacementString);
                     if (!string.IsNullOrEmpty(f_sysContactItem.HomeAddressStreet))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objPhyAdd1.Street = m_regEx.Replace(f_sysContactItem.HomeAddressStreet, m_replacementString);
+                        objHomeAdd.Street = m_regEx.Replace(f_sysContactItem.HomeAddressStreet, m_replacementString);
                     if (!string.IsNullOrEmpty(f_sysContactItem.HomeAddressPostalCode))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objPhyAdd1.PostalCode = m_regEx.Replace(f_sysContactItem.HomeAddressPostalCode, m_replacementString);
+                        objHomeAdd.PostalCode = m_regEx.Replace(f_sysContactItem.HomeAddressPostalCode, m_replacementString);
                     if (!string.IsNullOrEmpty(f_sysContactItem.HomeAddressCountry))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objPhyAdd1.CountryOrRegion = m_regEx.Replace(f_sysContactItem.HomeAddressCountry, m_replacementString);
-                    objCntToInsert.PhysicalAddresses[PhysicalAddressKey.Home] = objPhyAdd1;
+                        objHomeAdd.CountryOrRegion = m_regEx.Replace(f_sysContactItem.HomeAddressCountry, m_replacementString);
+                    objCntToInsert.PhysicalAddresses[PhysicalAddressKey.Home] = objHomeAdd;
 
-                    PhysicalAddressEntry objPhyAdd2 = new PhysicalAddressEntry();
+                    PhysicalAddressEntry objOtherAdd = new PhysicalAddressEntry();
                     if (!string.IsNullOrEmpty(f_sysContactItem.OtherAddressCity))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objPhyAdd2.City = m_regEx.Replace(f_sysContactItem.OtherAddressCity, m_replacementString);
+                        objOtherAdd.City = m_regEx.Replace(f_sysContactItem.OtherAddressCity, m_replacementString);
                     if (!string.IsNullOrEmpty(f_sysContactItem.OtherAddressState))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objPhyAdd2.State = m_regEx.Replace(f_sysContactItem.OtherAddressState, m_replacementString);
+                        objOtherAdd.State = m_regEx.Replace(f_sysContactItem.OtherAddressState, m_replacementString);
                     if (!string.IsNullOrEmpty(f_sysContactItem.OtherAddressStreet))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objPhyAdd2.Street = m_regEx.Replace(f_sysContactItem.OtherAddressStreet, m_replacementString);
+                        objOtherAdd.Street = m_regEx.Replace(f_sysContactItem.OtherAddressStreet, m_replacementString);
                     if (!string.IsNullOrEmpty(f_sysContactItem.OtherAddressPostalCode))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objPhyAdd2.PostalCode = m_regEx.Replace(f_sysContactItem.OtherAddressPostalCode, m_replacementString);
+                        objOtherAdd.PostalCode = m_regEx.Replace(f_sysContactItem.OtherAddressPostalCode, m_replacementString);
                     if (!string.IsNullOrEmpty(f_sysContactItem.OtherAddressCountry))
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objPhyAdd2.CountryOrRegion = m_regEx.Replace(f_sysContactItem.OtherAddressCountry, m_replacementString);
-                    objCntToInsert.PhysicalAddresses[PhysicalAddressKey.Other] = objPhyAdd2;
+                        objOtherAdd.CountryOrRegion = m_regEx.Replace(f_sysContactItem.OtherAddressCountry, m_replacementString);
+                    objCntToInsert.PhysicalAddresses[PhysicalAddressKey.Other] = objOtherAdd;
 
 
                     
@@ -1851,10 +1851,10 @@ namespace Office365EWSWriter
                     }
                     if (!string.IsNullOrEmpty(f_sysContactItem.Location))
                     {
-                        Microsoft.Exchange.WebServices.Data.ExtendedPropertyDefinition objFolkPropDef = new Microsoft.Exchange.WebServices.Data.ExtendedPropertyDefinition(DefaultExtendedPropertySet.Appointment, 0x8208, MapiPropertyType.String);
+                        Microsoft.Exchange.WebServices.Data.ExtendedPropertyDefinition objLocationPropDef = new Microsoft.Exchange.WebServices.Data.ExtendedPropertyDefinition(DefaultExtendedPropertySet.Appointment, 0x8208, MapiPropertyType.String);
                         ///CR1196
                         ///Invalid character in the email resulting in faliure
-                        objCntToInsert.SetExtendedProperty(objFolkPropDef, m_regEx.Replace(f_sysContactItem.Location, m_replacementString));
+                        objCntToInsert.SetExtendedProperty(objLocationPropDef, m_regEx.Replace(f_sysContactItem.Location, m_replacementString));
                     }
                     if (!string.IsNullOrEmpty(f_sysContactItem.School))
                     {
@@ -2526,8 +2526,8 @@ namespace Office365EWSWriter
 
                     foreach (string strCategorie in strArrCategories)
                     {
-                        bool chN = strCategorie.All(c => char.IsLetterOrDigit(c) || c.Equals('_') || c.Equals(' ') || c.Equals('/') || c.Equals('&'));
-                        if (chN)
+                        bool isValidCategory = strCategorie.All(c => char.IsLetterOrDigit(c) || c.Equals('_') || c.Equals(' ') || c.Equals('/') || c.Equals('&'));
+                        if (isValidCategory)
                         {
                             string str = strCategorie.Trim();
                             str = m_regEx.Replace(str, m_replacementString);
@@ -2874,8 +2874,8 @@ namespace Office365EWSWriter
 
                         foreach (string strCategorie in strArrCategories)
                         {
-                            bool chN = strCategorie.All(c => char.IsLetterOrDigit(c) || c.Equals('_') || c.Equals(' ') || c.Equals('/') || c.Equals('&'));
-                            if (chN)
+                            bool isValidCategory = strCategorie.All(c => char.IsLetterOrDigit(c) || c.Equals('_') || c.Equals(' ') || c.Equals('/') || c.Equals('&'));
+                            if (isValidCategory)
                             {
                                 string str = strCategorie.Trim();
                                 ///CR1196

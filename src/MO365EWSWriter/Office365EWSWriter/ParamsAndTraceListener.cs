@@ -37,10 +37,10 @@ namespace Office365EWSWriter
 
         public void Trace(string traceType, string traceMessage)
         {
-            CreateXMLTextFile(traceType, traceMessage);
+            AppendXMLTextFile(traceType, traceMessage);
         }
 
-        void CreateXMLTextFile(string fileName, string traceContent)
+        void AppendXMLTextFile(string fileName, string traceContent)
         {
             try
             {
